@@ -141,7 +141,7 @@ public static class Scenes
         wind.terrain = terrain;
         wind.fGliderNo = new[] { 3f };
         wind.fGustMag = 1f;
-        wind.fGustFreq = 0.05f;
+        wind.fGustFreq = 0.1f;
         wind.fSlopeResolution = 2f;
         wind.goNeedle = Go("WindNeedle", goGameUI.transform);
         wind.tWindSpd = Text("WindSpd_Txt", goGameUI.transform);
@@ -260,6 +260,7 @@ public static class Scenes
         ms.iD = iD;
         ms.modelType = type;
         ms.price = iPrice;
+        ms.locked = iD > 0;
         ms.specs = sSpecs;
         ms.description = sDesc;
         ms.menuZoom = fZoom;

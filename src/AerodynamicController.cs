@@ -103,8 +103,7 @@ public class AerodynamicController : MonoBehaviour
 		
 		if(calcZ)
 		{ 
-			// The Z face reuses the Y drag and lift factors.
-			CalcAeroForce(vtNrmZ,vtWingArea.z,fDragFacY,fLiftFacY);
+			CalcAeroForce(vtNrmZ,vtWingArea.z,fDragFacZ,fLiftFacZ);
 		}
 	}
 

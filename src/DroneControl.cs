@@ -184,10 +184,11 @@ public class DroneControl : MonoBehaviour
     //************************Attitude and Position Control**********************************\\
     void FixedUpdate()
     {
-        // Order matters: sensors are read first, then the stick targets are built from them, then
-        // controls are mixed, and the motors are clamped and written last.
+        // Order matters: sensors are read first, then the stick or autopilot targets are built from
+        // them, then controls are mixed, and the motors are clamped and written last.
         SensorInputs();
-        ManualInput();
+        if (bAP) AutoInput();
+        else ManualInput();
         
         Control();
 

@@ -89,11 +89,11 @@ public class MenuManager : MonoBehaviour {
 
         //GET HELP
         if (iMoney>15 && iMoney < 80 && !PlayerPrefs.HasKey("AskMoney")){
-            // The money tip shows once, only for balances of 16 to 79.
+            // After the first start, the money tip shows once, only for balances of 16 to 79.
             goMoneyTut.SetActive(true);
             PlayerPrefs.SetInt("AskMoney", 1);
         }
-        else
+        else if (PlayerPrefs.HasKey("Money"))
         {
             Destroy(goMoneyTut);
         }

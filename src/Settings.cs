@@ -72,7 +72,7 @@ public class Settings : MonoBehaviour {
   }
 
   public void Volume (float fNew) {
-
+    AudioListener.volume = fNew;
   }
 
   public void ChangeQuality (float fNew) {
