@@ -55,7 +55,7 @@ namespace UnityEngine
                 if (from is Component)
                     for (var t = from.GetType(); t != typeof(Object); t = t.BaseType)
                         foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                            if (!f.IsNotSerialized) f.SetValue(to, Remap(f.GetValue(from), map));
+                            if ((f.Attributes & FieldAttributes.NotSerialized) == 0) f.SetValue(to, Remap(f.GetValue(from), map));
             return copy;
         }
 

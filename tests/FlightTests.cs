@@ -50,6 +50,7 @@ public class FlightTests : Game
     [InlineData(0, 3f, 0f, 0f, 0f, 0.239167f)]
     [InlineData(1, 3f, 0f, 0f, 0f, 0.005833f)]
     [InlineData(3, 3f, 0f, 0f, 0f, 0.005833f)]
+    [InlineData(4, 3f, 0f, 0f, 0f, 0.005833f)]
     [InlineData(0, 3f, 10f, 7f, 0f, 0.023333f)]
     [InlineData(0, 3f, 10f, 0f, 90f, 0.007251f)]
     public void CoinRateFollowsHeightSpeedSpinAndBank(int iModel, float fHeight, float fSpeed, float fSpin, float fBank, float fGain)
