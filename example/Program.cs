@@ -15,8 +15,15 @@ public static class Program
         string sLine;
         while (EngineHost.running && (sLine = Console.ReadLine()) != null)
         {
-            string sOut = Shell.Run(sLine);
-            if (sOut.Length > 0) Console.WriteLine(sOut);
+            try
+            {
+                string sOut = Shell.Run(sLine);
+                if (sOut.Length > 0) Console.WriteLine(sOut);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is NullReferenceException)
+            {
+                Console.WriteLine("? " + e.Message + "\n" + Shell.Help);
+            }
         }
     }
 }

@@ -38,7 +38,7 @@ public static class Scenes
         Tracker(goTracker, "MoneyGain", "iMoneyGain", goTracker.AddComponent<GameTracker>());
 
         Transform trUI = Go("Canvas").transform;
-        Text("Money_Txt", trUI);
+        Text tMoney = Text("Money_Txt", trUI);
         Text("Info_Txt", trUI);
         GameObject goMain = Panel("Main", trUI, true);
         GameObject goSelect = Panel("SelectModel", trUI, false);
@@ -81,7 +81,7 @@ public static class Scenes
         mm.tModelSpecs = Text("ModelSpecs_Txt", goSelect.transform);
         mm.tModelDesc = Text("ModelDesc_Txt", goSelect.transform);
         mm.tRewardTime = Text("RewardTime_Txt", goMain.transform);
-        mm.tMoney = GameObject.Find("Money_Txt").GetComponent<Text>();
+        mm.tMoney = tMoney;
 
         Social social = Go("Social").AddComponent<Social>();
         social.goAskRate = Panel("AskRate", trUI, false);

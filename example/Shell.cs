@@ -60,10 +60,11 @@ public static class Shell
     }
 
     /// <summary>The flown model's fuselage, else the one shown in the menu.</summary>
-    static Rigidbody Body()
+    public static Rigidbody Body()
     {
         if (GameMan.rbActive) return GameMan.rbActive;
-        return GameObject.FindWithTag("Model").transform.Find("Fuselage").GetComponent<Rigidbody>();
+        GameObject goShown = GameObject.FindWithTag("Model");
+        return goShown ? goShown.transform.Find("Fuselage").GetComponent<Rigidbody>() : null;
     }
 
     /// <summary>Calls the first live script's public handler of that name with the argument.</summary>
@@ -97,10 +98,11 @@ public static class Shell
         sb.AppendLine("off: " + string.Join(", ", Scenes.goToggled.Where(g => g && !g.activeSelf).Select(g => g.name)));
         Camera cam = EngineHost.Live<Camera>().FirstOrDefault();
         if (cam) sb.AppendLine($"camera {cam.transform.position} fov {cam.fieldOfView:0.0}");
-        GameObject goModel = GameMan.rbActive ? GameMan.rbActive.transform.parent.gameObject : GameObject.FindWithTag("Model");
-        if (goModel)
+        Rigidbody rbBody = Body();
+        if (rbBody)
         {
-            sb.AppendLine($"model {goModel.GetComponent<ModelSettings>().modelName} at {goModel.transform.Find("Fuselage").position} attitude {goModel.transform.Find("Fuselage").eulerAngles}");
+            GameObject goModel = rbBody.transform.parent.gameObject;
+            sb.AppendLine($"model {goModel.GetComponent<ModelSettings>().modelName} at {rbBody.transform.position} attitude {rbBody.transform.eulerAngles}");
             foreach (Rigidbody rb in goModel.GetComponentsInChildren<Rigidbody>()) sb.AppendLine($"  {rb.name}: velocity {rb.velocity} force {rb.force} torque {rb.torque}");
             foreach (MotorControl mc in goModel.GetComponentsInChildren<MotorControl>()) sb.AppendLine($"  motor {mc.name}: input {mc.fIn:0.000} spin {mc.fRpS:0.0}");
             foreach (HingeJoint hj in goModel.GetComponentsInChildren<HingeJoint>()) sb.AppendLine($"  hinge {hj.name}: target {hj.spring.targetPosition:0.0}");

@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity, centerOfMass;
-        public float mass = 1f, drag, maxAngularVelocity = 7f;
+        public float drag, maxAngularVelocity = 7f;
         public Vector3 force, torque;
 
         public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);

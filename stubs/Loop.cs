@@ -116,7 +116,6 @@ namespace UnityEngine
     public struct Scene
     {
         public string name;
-        public int buildIndex;
     }
 }
 
@@ -127,7 +126,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void LoadScene(int index) => EngineHost.pendingScene = index;
         public static void LoadScene(string name) => LoadScene(EngineHost.scenes.FindIndex(s => s.name == name));
-        public static Scene GetActiveScene() => new Scene { name = EngineHost.scenes[EngineHost.activeScene].name, buildIndex = EngineHost.activeScene };
+        public static Scene GetActiveScene() => new Scene { name = EngineHost.scenes[EngineHost.activeScene].name };
     }
 }
 

@@ -53,8 +53,7 @@ public abstract class Game : IDisposable
     protected static string Text(string sName) => Obj(sName).GetComponent<Text>().text;
     protected static bool On(string sName) => Scenes.goToggled.Any(g => g && g.name == sName && g.activeSelf);
     protected static T Part<T>(string sName) where T : Component => Obj(sName).GetComponent<T>();
-    /// <summary>The flown model's fuselage, else the one shown in the menu.</summary>
-    protected static Rigidbody Body => GameMan.rbActive ? GameMan.rbActive : Part<Rigidbody>("Fuselage");
+    protected static Rigidbody Body => Shell.Body();
     protected static float[] Channels => new[] { Receiver.fInC1, Receiver.fInC2, Receiver.fInC3, Receiver.fInC4 };
     protected static float In(string sMotor) => Part<MotorControl>(sMotor).fIn;
 }
