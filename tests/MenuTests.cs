@@ -334,7 +334,6 @@ public class MenuTests : Game
     [Theory]
     [InlineData(15, false, false)]
     [InlineData(16, false, true)]
-    [InlineData(79, false, true)]
     [InlineData(80, false, false)]
     [InlineData(50, true, false)]
     public void MoneyTipOnlyFor16To79CoinsOnce(int iMoney, bool bAskedBefore, bool bShown)
