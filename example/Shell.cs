@@ -46,10 +46,10 @@ public static class Shell
             case "lift": Input.TouchUp(int.Parse(w[1])); return "";
             case "pos": Body().transform.position = V(); return "";
             case "att": Body().transform.eulerAngles = V(); return "";
-            case "vel": foreach (Rigidbody rb in Body().transform.parent.gameObject.GetComponentsInChildren<Rigidbody>()) rb.velocity = V(); return "";
+            case "vel": foreach (Rigidbody rb in Model().GetComponentsInChildren<Rigidbody>()) rb.velocity = V(); return "";
             case "spin": Body().angularVelocity = V(); return "";
             case "break":
-                Joint jt = Body().transform.parent.gameObject.GetComponentsInChildren<Joint>().FirstOrDefault(j => w.Length < 2 || j.name == w[1]);
+                Joint jt = Model().GetComponentsInChildren<Joint>().FirstOrDefault(j => w.Length < 2 || j.name == w[1]);
                 if (jt == null) return "no joint to break";
                 UnityEngine.Object.Destroy(jt);
                 return "broke " + jt.name;
@@ -66,6 +66,11 @@ public static class Shell
         GameObject goShown = GameObject.FindWithTag("Model");
         return goShown ? goShown.transform.Find("Fuselage").GetComponent<Rigidbody>() : null;
     }
+
+    static GameObject Model() => Body().transform.parent.gameObject;
+
+    /// <summary>The scene's first object of that name, active or not.</summary>
+    public static GameObject Named(string sName) => EngineHost.Live<Transform>(true).Select(x => x.gameObject).FirstOrDefault(g => g.name == sName);
 
     /// <summary>Calls the first live script's public handler of that name with the argument.</summary>
     public static string Press(string sMethod, string sArg)
@@ -84,7 +89,7 @@ public static class Shell
 
     static object Arg(Type t, string s)
     {
-        if (t == typeof(GameObject)) return EngineHost.Live<Transform>(true).Select(x => x.gameObject).FirstOrDefault(g => g.name == s);
+        if (t == typeof(GameObject)) return Named(s);
         if (t == typeof(bool)) return bool.Parse(s);
         return Convert.ChangeType(float.Parse(s, CultureInfo.InvariantCulture), t);
     }
@@ -101,7 +106,7 @@ public static class Shell
         Rigidbody rbBody = Body();
         if (rbBody)
         {
-            GameObject goModel = rbBody.transform.parent.gameObject;
+            GameObject goModel = Model();
             sb.AppendLine($"model {goModel.GetComponent<ModelSettings>().modelName} at {rbBody.transform.position} attitude {rbBody.transform.eulerAngles}");
             foreach (Rigidbody rb in goModel.GetComponentsInChildren<Rigidbody>()) sb.AppendLine($"  {rb.name}: velocity {rb.velocity} force {rb.force} torque {rb.torque}");
             foreach (MotorControl mc in goModel.GetComponentsInChildren<MotorControl>()) sb.AppendLine($"  motor {mc.name}: input {mc.fIn:0.000} spin {mc.fRpS:0.0}");

@@ -49,7 +49,7 @@ public abstract class Game : IDisposable
     protected static string Press(string sMethod, object arg = null) => Shell.Run(FormattableString.Invariant($"press {sMethod} {arg}"));
 
     protected static T Find<T>() => EngineHost.Live<T>(true).First();
-    protected static GameObject Obj(string sName) => EngineHost.Live<Transform>(true).First(t => t.name == sName).gameObject;
+    protected static GameObject Obj(string sName) => Shell.Named(sName);
     protected static string Text(string sName) => Obj(sName).GetComponent<Text>().text;
     protected static bool On(string sName) => Scenes.goToggled.Any(g => g && g.name == sName && g.activeSelf);
     protected static T Part<T>(string sName) where T : Component => Obj(sName).GetComponent<T>();
