@@ -109,10 +109,17 @@ public static class Shell
             GameObject goModel = Model();
             sb.AppendLine($"model {goModel.GetComponent<ModelSettings>().modelName} at {rbBody.transform.position} attitude {rbBody.transform.eulerAngles}");
             foreach (Rigidbody rb in goModel.GetComponentsInChildren<Rigidbody>()) sb.AppendLine($"  {rb.name}: velocity {rb.velocity} force {rb.force} torque {rb.torque}");
-            foreach (MotorControl mc in goModel.GetComponentsInChildren<MotorControl>()) sb.AppendLine($"  motor {mc.name}: input {mc.fIn:0.000} spin {mc.fRpS:0.0}");
+            foreach (MotorControl mc in goModel.GetComponentsInChildren<MotorControl>())
+            {
+                AudioSource asMotor = mc.GetComponent<AudioSource>();
+                sb.AppendLine($"  motor {mc.name}: input {mc.fIn:0.000} spin {mc.fRpS:0.0} sound {asMotor.volume:0.00} pitch {asMotor.pitch:0.00} blade {(mc.mrProp.enabled ? "on" : "off")} blur {(mc.mrPropFX.enabled ? "on" : "off")}");
+            }
             foreach (HingeJoint hj in goModel.GetComponentsInChildren<HingeJoint>()) sb.AppendLine($"  hinge {hj.name}: target {hj.spring.targetPosition:0.0}");
             foreach (SpringJoint sj in goModel.GetComponentsInChildren<SpringJoint>()) sb.AppendLine($"  line {sj.name}: stiffness {sj.spring:0.0}");
         }
+        foreach (ParticleSystem ps in EngineHost.Live<ParticleSystem>()) sb.AppendLine($"smoke {ps.transform.parent.name}: {(ps.isEmitting ? "on" : "off")} speed {ps.main.startSpeed:0.0000}");
+        foreach (Transmitter tx in EngineHost.Live<Transmitter>()) sb.AppendLine($"transmitter sticks: left {Named("Stick_L").transform.localEulerAngles} right {Named("Stick_R").transform.localEulerAngles}");
+        foreach (Wind wd in EngineHost.Live<Wind>()) sb.AppendLine($"wind needle {wd.goNeedle.transform.eulerAngles.z:0} speed now {Wind.fWindSpdCurr:0.00}");
         sb.Append($"channels {Receiver.fInC1:0.00} {Receiver.fInC2:0.00} {Receiver.fInC3:0.00} {Receiver.fInC4:0.00} | {Receiver.iInC5} {Receiver.iInC6} {Receiver.iInC7} {Receiver.iInC8}");
         return sb.ToString();
     }
