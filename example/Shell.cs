@@ -118,7 +118,7 @@ public static class Shell
             foreach (SpringJoint sj in goModel.GetComponentsInChildren<SpringJoint>()) sb.AppendLine($"  line {sj.name}: stiffness {sj.spring:0.0}");
         }
         foreach (ParticleSystem ps in EngineHost.Live<ParticleSystem>()) sb.AppendLine($"smoke {ps.transform.parent.name}: {(ps.isEmitting ? "on" : "off")} speed {ps.main.startSpeed:0.0000}");
-        foreach (Transmitter tx in EngineHost.Live<Transmitter>()) sb.AppendLine($"transmitter sticks: left {Named("Stick_L").transform.localEulerAngles} right {Named("Stick_R").transform.localEulerAngles}");
+        foreach (Transmitter tx in EngineHost.Live<Transmitter>()) sb.AppendLine($"transmitter sticks: left {tx.transform.Find("Stick_L").localEulerAngles} right {tx.transform.Find("Stick_R").localEulerAngles}");
         foreach (Wind wd in EngineHost.Live<Wind>()) sb.AppendLine($"wind needle {wd.goNeedle.transform.eulerAngles.z:0} speed now {Wind.fWindSpdCurr:0.00}");
         sb.Append($"channels {Receiver.fInC1:0.00} {Receiver.fInC2:0.00} {Receiver.fInC3:0.00} {Receiver.fInC4:0.00} | {Receiver.iInC5} {Receiver.iInC6} {Receiver.iInC7} {Receiver.iInC8}");
         return sb.ToString();
