@@ -18,7 +18,7 @@ public static class Shell
   buy ID           buy cash_250, cash_500, cash_1000 or cash_10000 in the open store
   axis NAME V      set an input axis (Throttle, Yaw, Pitch, Roll, ...)
   touch ID X Y     put finger ID on the screen at pixel X, Y (1280 x 720, origin bottom left)
-  move ID X Y      move it;   lift ID   lift it
+  move ID X Y      move it;   lift ID [cancel]   lift it, or have the system cancel it
   pos X Y Z        place the flown (or shown) model;  att X Y Z  its attitude in degrees
   vel X Y Z        its velocity in m/s;  spin X Y Z  its angular velocity in rad/s
   break [NAME]     break a joint of the model, as a crash would
@@ -43,7 +43,7 @@ public static class Shell
             case "axis": Input.SetAxis(w[1], F(2)); return "";
             case "touch": Input.TouchDown(int.Parse(w[1]), new Vector2(F(2), F(3))); return "";
             case "move": Input.TouchMove(int.Parse(w[1]), new Vector2(F(2), F(3))); return "";
-            case "lift": Input.TouchUp(int.Parse(w[1])); return "";
+            case "lift": Input.TouchUp(int.Parse(w[1]), w.Length > 2 && w[2] == "cancel" ? TouchPhase.Canceled : TouchPhase.Ended); return "";
             case "pos": Body().transform.position = V(); return "";
             case "att": Body().transform.eulerAngles = V(); return "";
             case "vel": foreach (Rigidbody rb in Model().GetComponentsInChildren<Rigidbody>()) rb.velocity = V(); return "";

@@ -201,8 +201,10 @@ public class DroneControl2 : MonoBehaviour
         fIn_P = -Receiver.fInC2 * csPitch.fMaxRotation;
         // Maps throttle from -1..1 to 0..1. Example: centre stick gives 0.5.
         fIn_T = (Receiver.fInC3 + 1) / 2;
-        // Yaw target integrates the stick over time, so holding the stick keeps turning.
+        // Yaw target integrates the stick over time, so holding the stick keeps turning; it is kept
+        // within one turn so the yaw error needs a single wrap.
         fIn_Y -= Receiver.fInC4 * csYaw.fMaxRotation * Time.fixedDeltaTime;
+        SignedDegrees(ref fIn_Y);
     }
 
     void SportInputs()

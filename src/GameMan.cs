@@ -39,8 +39,8 @@ public class GameMan : MonoBehaviour {
     bool bNoSlowMoney;
 
     /// <summary>
-    /// The tutorial toggle runs before the timeScale reset at the end of Start, so that reset sets
-    /// time back to 1 even when the tutorial panel is showing.
+    /// The timeScale reset at the end of Start keeps time stopped while the first game's tutorial
+    /// panel is showing.
     /// </summary>
     void Start() {
 
@@ -107,7 +107,7 @@ public class GameMan : MonoBehaviour {
         // Joint count at start is the baseline; CheckBrokenParts charges for every joint missing
         // later.
         joints = goActive.GetComponentsInChildren<Joint>();
-        Time.timeScale = 1f;
+        Time.timeScale = goControlTut.activeInHierarchy ? 0f : 1f;
         fGamePlayTimeScale = 1f;
         // A raised cap so fast spins and acrobatics are not clipped by the physics default.
         rbActive.maxAngularVelocity = 1000f;

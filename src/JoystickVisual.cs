@@ -158,8 +158,8 @@ public class JoystickVisual : MonoBehaviour {
                 
             }
 
-            // Only Ended releases the finger; a Canceled touch keeps its stale index.
-            if (touch.phase == TouchPhase.Ended && touch.fingerId == iTouchFingerID)
+            // An Ended or Canceled touch releases the finger.
+            if ((touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) && touch.fingerId == iTouchFingerID)
             {
                 iTouchIndex = -1;
                 iTouchFingerID = -1;

@@ -49,7 +49,10 @@ public class PropControl : MonoBehaviour {
   public bool bManualInput = true;
 	
   void Start() {
+    vtOrigPosLcl = transform.localPosition;
     mProp = mrProp.gameObject.GetComponent<MeshFilter>().mesh;
+    fPropDia = mProp.bounds.size.y * transform.localScale.y;
+    fPropWidth = mProp.bounds.size.x * transform.localScale.x;
     matPropFX = mrPropFX.material;
     asMotor = GetComponent<AudioSource>();
     fBladeArea = (fPropDia / 2)*fPropWidth;

@@ -153,7 +153,7 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
         public static void TouchDown(int fingerId, Vector2 position) => touches.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
         public static void TouchMove(int fingerId, Vector2 position) => Change(fingerId, t => { t.deltaPosition = position - t.position; t.position = position; t.phase = TouchPhase.Moved; return t; });
-        public static void TouchUp(int fingerId) => Change(fingerId, t => { t.phase = TouchPhase.Ended; return t; });
+        public static void TouchUp(int fingerId, TouchPhase phase = TouchPhase.Ended) => Change(fingerId, t => { t.phase = phase; return t; });
 
         static void Change(int fingerId, Func<Touch, Touch> change)
         {
@@ -161,10 +161,10 @@ namespace UnityEngine
             if (i >= 0) touches[i] = change(touches[i]);
         }
 
-        /// <summary>An ended touch goes; the others stand still until moved again.</summary>
+        /// <summary>An ended or canceled touch goes; the others stand still until moved again.</summary>
         internal static void EndFrame()
         {
-            touches.RemoveAll(t => t.phase == TouchPhase.Ended);
+            touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < touches.Count; i++) touches[i] = new Touch { fingerId = touches[i].fingerId, position = touches[i].position, phase = TouchPhase.Stationary };
         }
 

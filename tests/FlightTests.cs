@@ -16,10 +16,11 @@ public class FlightTests : Game
         Assert.Equal("Trainer", Body.GetComponentInParent<ModelSettings>().modelName);
         Assert.True(On("ControlTut") && !On("AcroBtn"));
         Assert.Equal("42", Text("Money_Txt"));
-        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0f, Time.timeScale);
         Open(1, 1, true);
         Assert.Equal("Quad", Body.GetComponentInParent<ModelSettings>().modelName);
         Assert.True(On("AcroBtn") && !On("ControlTut"));
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
@@ -196,6 +197,14 @@ public class FlightTests : Game
         Assert.NotEqual(new Vector3(1040, 240, 0), trStick.position);
         Frames(1);
         Assert.Equal(new Vector3(1040, 240, 0), trStick.position);
+        Run("touch 1 1115 315");
+        Frames(1);
+        Run("lift 1 cancel");
+        Frames(2);
+        Assert.Equal(0f, Channels[0]);
+        Run("touch 4 965 315");
+        Frames(1);
+        Assert.Equal(-0.5f, Channels[0]);
     }
 
     [Theory]

@@ -95,6 +95,26 @@ public class ModelTests : Game
     }
 
     [Fact]
+    public void QuadcopterYawTargetWrapsAfterManyTurns()
+    {
+        float YawAfter(int iX, int iFrames)
+        {
+            Run("lift 2");
+            Fly(1);
+            Run("touch 2 240 240");
+            Frames(1);
+            Run($"move 2 {iX} 240");
+            Frames(iFrames);
+            Run("move 2 240 240");
+            Frames(3);
+            return In("M1") + In("M3") - In("M0") - In("M2");
+        }
+        float fShort = YawAfter(390, 90);
+        Assert.NotEqual(0f, fShort);
+        Assert.Equal(Math.Sign(fShort), Math.Sign(YawAfter(90, 390)));
+    }
+
+    [Fact]
     public void QuadcopterSportModePassesTheSticksAsRates()
     {
         Fly(1);
