@@ -136,14 +136,14 @@ public class GameMan : MonoBehaviour {
         float fHgt;
         float fVSpd;
         float fRVel;
-        float a;
+        float fBankAngle;
 
         // Height above the terrain surface, allowing for the terrain object's own offset.
         fHgt = rbActive.transform.position.y - (terrain.SampleHeight(rbActive.transform.position) + terrain.transform.position.y);
         // Airspeed after taking away the current wind speed, as an absolute value.
         fVSpd = Mathf.Abs(rbActive.velocity.magnitude - Wind.fWindSpdCurr);
         fRVel = rbActive.angularVelocity.magnitude;
-        a = Vector3.Angle(rbActive.transform.up, Vector3.up);
+        fBankAngle = Vector3.Angle(rbActive.transform.up, Vector3.up);
 
         // Low flight earns faster: at 2 m above ground the multiplier is 8, and at 9 m or higher
         // it is 1.
@@ -168,7 +168,7 @@ public class GameMan : MonoBehaviour {
 
                 
                 //Banking ammount
-                fMoneyGain += a * a * 0.0000015f * fDTime;
+                fMoneyGain += fBankAngle * fBankAngle * 0.0000015f * fDTime;
 
                 
 
@@ -273,8 +273,8 @@ public class GameMan : MonoBehaviour {
     /// </summary>
     public void Trim(float fNew)
     {
-        var tElevator = GameObject.FindGameObjectWithTag("Elevator");
-        if (tElevator != null) { tElevator.GetComponent<Servo>().fTrim = fNew; }
+        var goElevator = GameObject.FindGameObjectWithTag("Elevator");
+        if (goElevator != null) { goElevator.GetComponent<Servo>().fTrim = fNew; }
         
     }
 

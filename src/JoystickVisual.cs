@@ -144,11 +144,11 @@ public class JoystickVisual : MonoBehaviour {
             Touch touch = Input.GetTouch(i);
 
             //Check if it falls in rectangle
-            int fID = touch.fingerId;
+            int iFingerID = touch.fingerId;
 
             if (rRect.Contains(touch.position)&& !bHasTouch)
             {
-                iTouchFingerID = fID;
+                iTouchFingerID = iFingerID;
                 bHasTouch = true;               
             }
 

@@ -36,14 +36,14 @@ public class MenuCam : MonoBehaviour {
         // Handle screen touches.
         if (Input.touchCount > 0)
         {
-            Vector3 stickPos = (Vector2)Input.GetTouch(0).position;
+            Vector3 vtTouchPos = (Vector2)Input.GetTouch(0).position;
 
             float h = Screen.height;
             float w = Screen.width;
 
             // Only the central 50% of each screen axis responds, so touches on the surrounding UI
             // buttons do not spin the view.
-            if (stickPos.y > h*0.25f && stickPos.y < h * 0.75f && stickPos.x > w * 0.25f && stickPos.x < w * 0.75f)
+            if (vtTouchPos.y > h*0.25f && vtTouchPos.y < h * 0.75f && vtTouchPos.x > w * 0.25f && vtTouchPos.x < w * 0.75f)
             {
                 fRotSpdTrgt = Input.GetTouch(0).deltaPosition.x * 0.13f;
                 vtRotAxis = Vector3.up;

@@ -347,45 +347,45 @@ public class MenuManager : MonoBehaviour {
     void LoadModel(int i)
     {
         Destroy(goActive);
-        ModelSettings mod = model[i];
+        ModelSettings ms = model[i];
              
-        if (!PlayerPrefs.HasKey(mod.iD + "lock")){PlayerPrefs.SetInt(mod.iD + "lock", 0);}
+        if (!PlayerPrefs.HasKey(ms.iD + "lock")){PlayerPrefs.SetInt(ms.iD + "lock", 0);}
 
-        if (PlayerPrefs.GetInt(mod.iD + "lock") == 1)
+        if (PlayerPrefs.GetInt(ms.iD + "lock") == 1)
         {
-            mod.locked = false;
+            ms.locked = false;
         }
         else if (i == 0)
         {
-            mod.locked = false;
-            PlayerPrefs.SetInt(mod.iD + "lock", 1);
+            ms.locked = false;
+            PlayerPrefs.SetInt(ms.iD + "lock", 1);
         }
         else
         {
-            mod.locked = true;
+            ms.locked = true;
 
         }
 
         
-        imLock.gameObject.SetActive(mod.locked && !mod.wIP);
+        imLock.gameObject.SetActive(ms.locked && !ms.wIP);
         // Compares iModel, not i, so the promo badge follows the current selection.
-        imPromo.gameObject.SetActive(mod.locked && !mod.wIP && iModel==iPromoModelNo);
-        buyBtn.SetActive(model[i].locked && !mod.wIP);
-        flyBtn.SetActive(!model[i].locked && !mod.wIP);
+        imPromo.gameObject.SetActive(ms.locked && !ms.wIP && iModel==iPromoModelNo);
+        buyBtn.SetActive(model[i].locked && !ms.wIP);
+        flyBtn.SetActive(!model[i].locked && !ms.wIP);
 
         
 
 
-        fDist = mod.menuCamDist;
-        fZoom = mod.menuZoom;
-        fAlt = mod.menuCamTAlt;
-        goActive = Instantiate(mod.gameObject, mod.menuPos, Quaternion.Euler(mod.menuRot));
+        fDist = ms.menuCamDist;
+        fZoom = ms.menuZoom;
+        fAlt = ms.menuCamTAlt;
+        goActive = Instantiate(ms.gameObject, ms.menuPos, Quaternion.Euler(ms.menuRot));
                
-        if (!mod.wIP)
+        if (!ms.wIP)
         {
-            tModelName.text = mod.modelName;
-            tModelSpecs.text = mod.price.ToString("N0") + " | " + model[i].specs;
-            tModelDesc.text = mod.description;
+            tModelName.text = ms.modelName;
+            tModelSpecs.text = ms.price.ToString("N0") + " | " + model[i].specs;
+            tModelDesc.text = ms.description;
         }
         else
         {

@@ -55,12 +55,12 @@ public class Wind : MonoBehaviour {
       return Vector3.zero;
     } else {
       Vector3 vtWind;
-      Vector3 fFwdPoint = worldPoint + vtWindDir * fSlopeResolution;
-      Vector3 fBckPoint = worldPoint;
-      fFwdPoint.Set(fFwdPoint.x,terrain.SampleHeight(fFwdPoint),fFwdPoint.z);
-      fBckPoint.Set(fBckPoint.x,terrain.SampleHeight(fBckPoint),fBckPoint.z);
-      Vector3 fSlope = (fFwdPoint - fBckPoint).normalized;
-      vtWind = fSlope * fWindSpdCurr;
+      Vector3 vtFwdPoint = worldPoint + vtWindDir * fSlopeResolution;
+      Vector3 vtBckPoint = worldPoint;
+      vtFwdPoint.Set(vtFwdPoint.x,terrain.SampleHeight(vtFwdPoint),vtFwdPoint.z);
+      vtBckPoint.Set(vtBckPoint.x,terrain.SampleHeight(vtBckPoint),vtBckPoint.z);
+      Vector3 vtSlope = (vtFwdPoint - vtBckPoint).normalized;
+      vtWind = vtSlope * fWindSpdCurr;
       return vtWind;
     }
   }
