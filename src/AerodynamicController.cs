@@ -21,7 +21,7 @@ public class AerodynamicController : MonoBehaviour
 	public float fLiftFacX, fLiftFacY, fLiftFacZ,fDragFacX, fDragFacY, fDragFacZ;
 
 	//Const
-	const float fFluidDensity = 1.225f;// aiirDensity
+	const float fFluidDensity = 1.225f;// air density
 	const float fAirViscosity = 0.0000148f;
 	/// <summary>
 	/// Dynamic pressure factor: force = 0.5 * density * v^2 * area * coefficient.
@@ -32,7 +32,7 @@ public class AerodynamicController : MonoBehaviour
 	/// </summary>
 	const float fMaxForce=1000;
 
-	float fDragAreaOffset, fAirVelSqrdMag, fAirVelMag, sdfv;
+	float fDragAreaOffset, fAirVelSqrdMag, fAirVelMag;
 	float fPropDist,fPropDistPerp,fPropDistPrll;
 	float fCSRatio;
 	public int iMainFace;
@@ -74,9 +74,9 @@ public class AerodynamicController : MonoBehaviour
 		vtCoM = rbObj.centerOfMass;
 		// Face area on each axis is the product of the other two extents, e.g. the Y face above is
 		// 0.6*2 = 1.2.
-		vtWingArea.x = (vtBounds.y*vtBounds.z)*1f;
-		vtWingArea.y = (vtBounds.z*vtBounds.x)*1f;
-		vtWingArea.z= (vtBounds.x*vtBounds.y)*1f;
+		vtWingArea.x = vtBounds.y*vtBounds.z;
+		vtWingArea.y = vtBounds.z*vtBounds.x;
+		vtWingArea.z= vtBounds.x*vtBounds.y;
 		
 		// With no separate Z face, its area is added as edge-on drag to the other faces instead.
 		if(!calcZ)
@@ -118,7 +118,7 @@ public class AerodynamicController : MonoBehaviour
 	{
 		vtLiftPoint = transform.TransformPoint(vtNewLiftPoint);
 
-		if (goProp) vtPropPos = goProp.transform.transform.position;
+		if (goProp) vtPropPos = goProp.transform.position;
 
 		fPropDist = Vector3.Distance(vtPropPos,vtLiftPoint);
 		// Prop wash fades linearly with distance and is gone at 3.33 units, e.g. 1 unit away gives

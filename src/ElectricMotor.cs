@@ -135,8 +135,8 @@ public class ElectricMotor : MonoBehaviour
 		}
 		
 		//Forces
-		float fSin=Mathf.Sin(0.0174532925f*fAngleAttack);
-		float fCos=Mathf.Cos(0.0174532925f*fAngleAttack);
+		float fSin=Mathf.Sin(Mathf.Deg2Rad*fAngleAttack);
+		float fCos=Mathf.Cos(Mathf.Deg2Rad*fAngleAttack);
 		
 		fLiftCoeff = acLift.Evaluate(fAngleAttack/90)*fLiftFac;
 		fLiftForce = fLiftCoeff*fAirDensity*fAirSpdProp*fAirSpdProp*fBladeArea;

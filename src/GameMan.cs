@@ -130,8 +130,6 @@ public class GameMan : MonoBehaviour {
     /// Adds fractional coin progress each frame and banks one coin when it reaches 1.
     /// </summary>
     void Money() {
-        var fSpd = 0f;
-        var fBdy = 0f;
         float fDTime;
         float fHgt;
         float fVSpd;
@@ -226,7 +224,7 @@ public class GameMan : MonoBehaviour {
     /// </summary>
     void ShowIntAd(float afterTime, float ratePercent)
     {
-        if ((Advertisement.IsReady("video") && Time.timeSinceLevelLoad > afterTime) && Advertisement.IsReady("video") && Random.value > ratePercent && !PlayerPrefs.HasKey("removeAds"))
+        if (Advertisement.IsReady("video") && Time.timeSinceLevelLoad > afterTime && Random.value > ratePercent && !PlayerPrefs.HasKey("removeAds"))
         {
             Advertisement.Show("video");
         }

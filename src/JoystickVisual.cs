@@ -195,7 +195,7 @@ public class JoystickVisual : MonoBehaviour {
             vtStickPos = vtStickPosTrgt;
         }
 
-        imStick.transform.position = (Vector2)(vtStickPos*fGridSideL)+(Vector2)vtStickRestPos;
+        imStick.transform.position = vtStickPos*fGridSideL+vtStickRestPos;
         SetJoyInputs();
     }
 

@@ -36,7 +36,7 @@ public class MenuCam : MonoBehaviour {
         // Handle screen touches.
         if (Input.touchCount > 0)
         {
-            Vector3 vtTouchPos = (Vector2)Input.GetTouch(0).position;
+            Vector3 vtTouchPos = Input.GetTouch(0).position;
 
             float h = Screen.height;
             float w = Screen.width;

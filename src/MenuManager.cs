@@ -217,7 +217,7 @@ public class MenuManager : MonoBehaviour {
         SetAdTimes();
         imRAd.color = new Color(1f, 1f, 1f, 1f);
         iMoney+=iReward;
-        tMoney.text = iMoney.ToString("N0"); ;
+        tMoney.text = iMoney.ToString("N0");
         PlayerPrefs.SetInt("Money", iMoney);
 
         bAdReady = false;

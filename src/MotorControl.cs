@@ -148,8 +148,8 @@ public class MotorControl : MonoBehaviour
 		else fAngleAttack=0;
 		
 		//Forces
-		float fSin=Mathf.Sin(0.0174532925f*fAngleAttack);
-		float fCos=Mathf.Cos(0.0174532925f*fAngleAttack);
+		float fSin=Mathf.Sin(Mathf.Deg2Rad*fAngleAttack);
+		float fCos=Mathf.Cos(Mathf.Deg2Rad*fAngleAttack);
 		
 		float fLiftCoeff = acLift.Evaluate(fAngleAttack/90)*fLiftFac;
 		// Blade speed and airspeed are summed before squaring, so forward speed adds to thrust

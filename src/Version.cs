@@ -5,6 +5,6 @@ public class Version : MonoBehaviour {
 
   void Start () {
     Text tVersion = gameObject.GetComponent<Text>();
-    tVersion.text = "V " + Application.version.ToString();
+    tVersion.text = "V " + Application.version;
   }
 }

@@ -54,14 +54,12 @@ public class Wind : MonoBehaviour {
     if (fWindSpd <= fMinWindSpd) {
       return Vector3.zero;
     } else {
-      Vector3 vtWind;
       Vector3 vtFwdPoint = worldPoint + vtWindDir * fSlopeResolution;
       Vector3 vtBckPoint = worldPoint;
       vtFwdPoint.Set(vtFwdPoint.x,terrain.SampleHeight(vtFwdPoint),vtFwdPoint.z);
       vtBckPoint.Set(vtBckPoint.x,terrain.SampleHeight(vtBckPoint),vtBckPoint.z);
       Vector3 vtSlope = (vtFwdPoint - vtBckPoint).normalized;
-      vtWind = vtSlope * fWindSpdCurr;
-      return vtWind;
+      return vtSlope * fWindSpdCurr;
     }
   }
 
